@@ -1,0 +1,8 @@
+namespace ZalvaTia.OBRENIA
+{
+    public enum EHEOTextureShape
+    {
+        Texture2D,
+        Cube,
+    }
+}

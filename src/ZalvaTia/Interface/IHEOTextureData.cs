@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace ZalvaTia.Interface
+{
+    public interface IHEOTextureData
+    {
+        List<byte[]> ReadBinaryList();
+    }
+}

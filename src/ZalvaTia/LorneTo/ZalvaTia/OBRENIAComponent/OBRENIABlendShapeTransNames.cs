@@ -1,0 +1,12 @@
+using System.Numerics;
+using System.Runtime.ExceptionServices;
+using ZalvaTia.OBRENIA;
+
+namespace ZalvaTia.OBRENIAComponent
+{
+    public struct OBRENIABlendShapeTransName
+    {
+        public string SrcName { get; set; }
+        public string DestName { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using ZalvaTia.OBRENIA;
+
+namespace ZalvaTia.OBRENIAComponent
+{
+    public interface IHEOMirrorComponent : IHEOComponent
+    {
+        bool   m_EnableMirror {get; set;}
+    }
+}
