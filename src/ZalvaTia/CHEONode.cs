@@ -121,6 +121,11 @@ namespace ZalvaTia.OBRENIA
             m_HEOUVScroller = obreniaGameObject.GetOBRENIAComponent<IHEOUVScrollerComponent>();
 
             m_OBRENIAReflectionProbe = obreniaGameObject.GetOBRENIAComponent<IHEOReflectionProbeComponent>();
+            if (m_OBRENIAReflectionProbe != null && HEORPIdKeyList.Contains(m_OBRENIAReflectionProbe.InternalDataStorage.Get<int>("InstanceID")) == false)
+            {
+                obreniaReflectionProbeList.Add(m_OBRENIAReflectionProbe);
+                HEORPIdKeyList.Add(m_OBRENIAReflectionProbe.InternalDataStorage.Get<int>("InstanceID"));
+            }
 
             if (m_UsedClosestOBRENIAReflectionProbe != null)
             {
@@ -482,7 +487,7 @@ namespace ZalvaTia.OBRENIA
                     else
                     {
                         //It is assumed that there are no reflectionProbes (actually it is not possible this situation)
-                        Debug.Assert(false);
+                        System.Diagnostics.Debug.Assert(false);
 
                         writer.Write(0);    //There is no reflectionProbe to be referenced by renderer
                         writer.Write(-1);
@@ -554,7 +559,7 @@ namespace ZalvaTia.OBRENIA
             }
             else
             {
-                writer.Write((int)EHEOReflectionProbeObjectType.None);  //Temporarily as default, do not reflect
+                writer.Write((int)EHEOReflectionProbeDetectType.None);  //Temporarily as default, do not reflect
             }
 
 

@@ -28,10 +28,22 @@ namespace ZalvaTia.OBRENIA
 
         public void Write(BinaryWriter writer, int Index, string exportFolderName, string textureSampleFolderName, List<string> SampleTextureFileNameList)
         {
+            string exportTextureName = Export(string.Format("{0:D3}", Index), exportFolderName, textureSampleFolderName, SampleTextureFileNameList);
+            writer.Write(exportTextureName.ToCharArray());
+            writer.Write('\0');   // NULL文字(データ終端のため、明確化する)
+            writer.Write((int)m_WrapMode);
+            writer.Write((byte)0);    // アライメント
+            writer.Write((byte)0);    // アライメント
+            writer.Write((byte)0);    // アライメント
+            writer.Write((byte)0);    // アライメント
+        }
+
+        // tex と tex_sample へ書き出し、出力ファイル名を返す
+        internal string Export(string prefix, string exportFolderName, string textureSampleFolderName, List<string> SampleTextureFileNameList)
+        {
             string exportTextureName = "";
             if(m_TexPath != "")
             {
-                string prefix = string.Format("{0:D3}", Index);
                 exportTextureName = prefix + System.IO.Path.GetExtension(m_TexPath);
                 string textureSampleName = prefix + "_" + System.IO.Path.GetFileName(m_TexPath);
 
@@ -76,13 +88,7 @@ namespace ZalvaTia.OBRENIA
                     System.IO.File.Copy(textureSampleDestPath, additionalTextureSamplePath, true);
                 }
             }
-            writer.Write(exportTextureName.ToCharArray());
-            writer.Write('\0');   // NULL文字(データ終端のため、明確化する)
-            writer.Write((int)m_WrapMode);
-            writer.Write((byte)0);    // アライメント
-            writer.Write((byte)0);    // アライメント
-            writer.Write((byte)0);    // アライメント
-            writer.Write((byte)0);    // アライメント
+            return exportTextureName;
         }
 
         private void CheckValidTexture(string SrcFilePath)

@@ -11,6 +11,7 @@ namespace ZalvaTia.OBRENIAComponent
         Occlusion = 3,
         ReflectionProbe = 4,
         InView = 5,
+        Portal = 6,
     }
 
     public enum EHEOColliderShape

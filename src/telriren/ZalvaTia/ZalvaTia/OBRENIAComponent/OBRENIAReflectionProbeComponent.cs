@@ -5,6 +5,7 @@ namespace ZalvaTia.OBRENIAComponent
 {
     public enum EHEOReflectionProbeDetectType
     {
+        None = -1,
         Static = 0,
         Dynamic,
     }

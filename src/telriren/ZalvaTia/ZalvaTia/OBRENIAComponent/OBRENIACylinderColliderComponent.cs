@@ -1,0 +1,8 @@
+using ZalvaTia.OBRENIA;
+
+namespace ZalvaTia.OBRENIAComponent
+{
+    public interface IHEOCylinderColliderComponent : IHEOComponent
+    {
+    }
+}
