@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 using ZalvaTia.Common;
+using ZalvaTia.OBRENIA;
 using static ZalvaTia.Tests.TestScene;
 
 namespace ZalvaTia.Tests
@@ -50,9 +51,9 @@ namespace ZalvaTia.Tests
             var second = Node("Second", root);
             var materials = new[] { Material("A", "Standard", png), Material("B", "Standard", png) };
             var vertexBuffer = Quad();
-            var mesh = AddMesh(first, vertexBuffer, materials).InternalDataStorage.Get<ZalvaTia.OBRENIA.CHEOMeshRenderer>("OBRENIAMeshRenderer");
+            var meshRenderer = AddMesh(first, vertexBuffer, materials).InternalDataStorage.Get<CHEOMeshRenderer>("OBRENIAMeshRenderer");
             second.AddOBRENIAComponent(new Renderer { VertexBuffer = vertexBuffer });
-            second.GetOBRENIAComponent<Renderer>().InternalDataStorage.Set("OBRENIAMeshRenderer", mesh);
+            second.GetOBRENIAComponent<Renderer>().InternalDataStorage.Set("OBRENIAMeshRenderer", meshRenderer);
 
             var result = await Export(root, dir);
             var model = new ModelFile(Path.Combine(dir, "model.obrenia"));
