@@ -86,6 +86,12 @@ namespace ZalvaTia.Tests
             Assert.False(normal.Success);
             Assert.Contains(normal.ErrorList, s => s.result == HELResult.HEL_ERROR_MESH_INVALID_NORMAL_COUNT);
 
+            var missingRoot = Node("Root", null);
+            AddMesh(missingRoot, null, new[] { Material("Plain") });
+            var missing = await Export(missingRoot, dir);
+            Assert.False(missing.Success);
+            Assert.Contains(missing.ErrorList, s => s.original.StartsWith("[Error] VertexBuffer is null."));
+
             var empty = await Export(Node("Root", null), dir);
             Assert.True(empty.Success);
             Assert.Equal(HELResult.HEL_WARNING_MESH_NO_POLYGON, empty.WarnList.Single().result);

@@ -83,6 +83,7 @@ namespace ZalvaTia.Tests
             var root = Node("Root", null, lightmap, probe);
             AddMesh(Node("Rgb", root), Quad(), new[] { Material("Rgb", "Standard", Png(dir, "rgb.png", 2)) }, 0);
             AddMesh(Node("Rgba", root), Quad(), new[] { Material("Rgba", "Standard", Png(dir, "rgba.png", 6)) });
+            AddMesh(Node("Wood", root), Quad(), new[] { Material("Wood", "Standard", Png(dir, "木目.png", 2)) });
 
             await ExportAndRead(root, dir);
 
@@ -96,6 +97,10 @@ namespace ZalvaTia.Tests
             Assert.Contains("echo skip tex_reflection_cube/0/reflection_cube_0.png\n", etc2);
             Assert.Equal(2, etc2.Split("mkdir -p").Length - 1); // the textures' and the probe's, none for the lightmaps
             Assert.Contains("-i \"tex_sample/001_rgba.png\" -o \"texastc/001.pvr\" -m 16 -f ASTC_4x4,UBN,sRGB\n", astc);
+            Assert.Contains("-i \"tex_sample/002_木目.png\" -o \"texetc2/002.pvr\"", etc2);
+
+            Directory.SetCurrentDirectory(dir); // a file name without a folder: the current one
+            Assert.True((await CZalvaTia.Export(root, "model.obrenia")).Success);
         }
 
         [Fact]
@@ -196,6 +201,14 @@ namespace ZalvaTia.Tests
             Assert.All(model.Meshes[1].BoneIndexes, bones => Assert.Equal(new short[] { 2, 0, 2, 2 }, bones));
             Assert.Equal("joy", model.Meshes[1].Morphs.Single().Name);
             Assert.Equal(skinned.BlendShapeDeltas, model.Meshes[1].Morphs[0].Deltas);
+
+            // An empty material slot beside a material without a bump map, and a blend shape whose frame can't be read (written unmoved)
+            var slotsRoot = Node("Root", null);
+            AddMesh(Node("Slots", slotsRoot), Quad(tangentCount: 4), new[] { Material("Skin"), null });
+            AddMesh(Node("Unread", slotsRoot), Quad(blendShapeCount: 1), materials);
+            var slots = await ExportAndRead(slotsRoot, NewDirectory());
+            Assert.Equal(0, slots.Meshes[0].Use[1]);
+            Assert.Equal(new Vector3[4], slots.Meshes[1].Morphs.Single().Deltas);
         }
 
         [Fact]

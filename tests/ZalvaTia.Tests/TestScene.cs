@@ -32,8 +32,8 @@ namespace ZalvaTia.Tests
         public Task<HELVertexBuffer> CreateVertexBuffer(OBRENIADracoSettings settings, List<int> BoneTable, bool isHuman, CHEONodeList nodeList, int SelfNodeIndex) => Task.FromResult(VertexBuffer);
         public bool GetBlendShapeFrameVertices(int shapeIndex, int frameIndex, Vector3[] deltaVertices, Vector3[] deltaNormals, Vector3[] deltaTangents)
         {
-            BlendShapeDeltas.CopyTo(deltaVertices, 0);
-            return true;
+            BlendShapeDeltas?.CopyTo(deltaVertices, 0);
+            return BlendShapeDeltas != null;
         }
     }
 
@@ -98,10 +98,10 @@ namespace ZalvaTia.Tests
             return node;
         }
 
-        // A quad (two triangles) with the given normals, or none.
-        public static HELVertexBuffer Quad(int normalCount = 0, int blendShapeCount = 0, List<HELBoneWeight> boneWeights = null) => new HELVertexBuffer(
+        // A quad (two triangles) with the given normals and tangents, or none.
+        public static HELVertexBuffer Quad(int normalCount = 0, int blendShapeCount = 0, List<HELBoneWeight> boneWeights = null, int tangentCount = 0) => new HELVertexBuffer(
             new List<Vector3> { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(1, 1, 0), new Vector3(0, 1, -2) },
-            new List<Vector3>(new Vector3[normalCount]), new List<Vector4>(), new List<Vector2>(), new List<Vector2>(), new List<HELColor>(),
+            new List<Vector3>(new Vector3[normalCount]), new List<Vector4>(new Vector4[tangentCount]), new List<Vector2>(), new List<Vector2>(), new List<HELColor>(),
             boneWeights ?? new List<HELBoneWeight>(), 1, new List<int[]> { new[] { 0, 1, 2, 0, 2, 3 } }, blendShapeCount, 4, new List<string> { "smile" });
 
         public static Renderer AddMesh(CHEOGameObject node, HELVertexBuffer vertexBuffer, CHEOMaterial[] materials, int lightmapIndex = -1, HELTransform[] bones = null)

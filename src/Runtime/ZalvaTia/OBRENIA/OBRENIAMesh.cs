@@ -69,7 +69,7 @@ namespace ZalvaTia.OBRENIA
             if(m_VertexBuffer == null)
             {
                 Log.OutPutError("[Error] VertexBuffer is null. - " + m_NodeName);
-                return;
+                throw new Exception("[Error] VertexBuffer is null. - " + m_NodeName);
             }
 
             writer.Write((byte)(m_VertexBuffer.useDracoComp ? 1 : 0));
@@ -318,7 +318,7 @@ namespace ZalvaTia.OBRENIA
             }
             foreach (var material in m_Materials)
             {
-                if(material.m_TextureMap.ContainsKey("_BumpMap") && material.m_TextureMap["_BumpMap"] != null)
+                if(material != null && material.m_TextureMap.ContainsKey("_BumpMap") && material.m_TextureMap["_BumpMap"] != null)
                 {
                     return true;
                 }
@@ -429,7 +429,7 @@ namespace ZalvaTia.OBRENIA
                 if (false == m_Renderer.GetBlendShapeFrameVertices(i, 0, deltaVertices, deltaNormals, deltaTangents))
                 {
                     Log.OutPutWarn("[Warning] Failed to GetBlendShapeFrameVertices.");
-                    return;
+                    Array.Clear(deltaVertices);
                 }
                 foreach (var vertex in deltaVertices)
                 {

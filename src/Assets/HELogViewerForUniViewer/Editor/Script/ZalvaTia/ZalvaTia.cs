@@ -32,7 +32,7 @@ namespace ZalvaTia
 
         private static async System.Threading.Tasks.Task<bool> DoExport(CHEOGameObject target, string fileName)
         {
-            var directoryName = Path.GetDirectoryName(fileName);
+            var directoryName = Path.GetDirectoryName(Path.GetFullPath(fileName));
             if (!Directory.Exists(directoryName))
             {
                 Directory.CreateDirectory(directoryName);

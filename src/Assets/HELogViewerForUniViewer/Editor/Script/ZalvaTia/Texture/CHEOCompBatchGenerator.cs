@@ -19,7 +19,7 @@ namespace ZalvaTia.Texture
 
         static CHEOCompBatchGenerator()
         {
-            // バッチは Shift-JIS (932) で書く
+            // Windows のバッチは Shift-JIS (932) で書く
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
         }
 
@@ -34,7 +34,7 @@ namespace ZalvaTia.Texture
             batch.MakeCommandList(SampleLightmapFileNameList, GetTexInfoList(SampleLightmapFileNameList), ETC2DirName, ASTCDirName, true, false);
 
             // ReflectionProbe のキューブマップ (ファイル名、ReflectionProbe ごとのフォルダ)
-            var modelDir = Path.GetDirectoryName(fileName);
+            var modelDir = Path.GetDirectoryName(Path.GetFullPath(fileName));
             for (int index = 0; index < obreniaNodeList.GetReflectionProbeNum(); index++)
             {
                 var cubeFileNameList = Directory.GetFiles(Path.Combine(modelDir, "tex_reflection_cube", index.ToString())).OrderBy(name => name).ToList();

@@ -113,8 +113,8 @@ namespace ZalvaTia.Texture
 
         public bool ExportBatchFile(string path)
         {
-            File.WriteAllText(Directory.GetParent(path)?.ToString() + "/" + Path.GetFileNameWithoutExtension(path) + "_etc2.sh", m_ETC2BatchCode, Encoding.GetEncoding(932));
-            File.WriteAllText(Directory.GetParent(path)?.ToString() + "/" + Path.GetFileNameWithoutExtension(path) + "_astc.sh", m_ASTCBatchCode, Encoding.GetEncoding(932));
+            File.WriteAllText(Directory.GetParent(path)?.ToString() + "/" + Path.GetFileNameWithoutExtension(path) + "_etc2.sh", m_ETC2BatchCode, new UTF8Encoding(false));
+            File.WriteAllText(Directory.GetParent(path)?.ToString() + "/" + Path.GetFileNameWithoutExtension(path) + "_astc.sh", m_ASTCBatchCode, new UTF8Encoding(false));
 
             return true;
         }
