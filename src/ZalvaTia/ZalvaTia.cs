@@ -68,17 +68,10 @@ namespace ZalvaTia
 
                 List<String> SampleTextureFileNameList = new List<string>();
                 List<String> SampleLightmapFileNameList = new List<string>();
-                foreach (var obreniaNode in  obreniaNodeList.m_List)
-                {
-                    if (obreniaNode.m_OBRENIAGameObject.GetOBRENIAComponent<IHEORendererComponent>() != null)
-                    {
-                        break;
-                    }
-                }
 
                 //ヘッダ作成
                 writer.Write("OBRENIA".ToCharArray());
-                writer.Write((Char)0);
+                writer.Write('\0');
                 writer.Write(40);
                 writer.Write(0);
 

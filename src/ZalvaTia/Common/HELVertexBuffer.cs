@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Security.Cryptography;
 using System.Numerics;
 
 namespace ZalvaTia.Common
@@ -15,7 +14,6 @@ namespace ZalvaTia.Common
 
     public class HELVertexBuffer
     {
-        // 追加部
         internal int subMeshCount { get; set; }
         internal int blendShapeCount { get; set; }
         internal int vertexCount { get; set; }

@@ -398,7 +398,7 @@ namespace ZalvaTia.OBRENIA
                         }
                         else
                         {
-                            writer.Write((float)0.0);
+                            writer.Write(0.0f);
                         }
 
                         // _GlossMapScale
@@ -410,7 +410,7 @@ namespace ZalvaTia.OBRENIA
                             }
                             else
                             {
-                                writer.Write((float)0.0);
+                                writer.Write(0.0f);
                             }
                         }
                         else{
@@ -420,7 +420,7 @@ namespace ZalvaTia.OBRENIA
                             }
                             else
                             {
-                                writer.Write((float)0.0);
+                                writer.Write(0.0f);
                             }
                         }
                     }

@@ -75,7 +75,7 @@ namespace ZalvaTia.OBRENIA
                 {
                     if (node.m_Renderer.m_MaterialList.Length > 0)  //v3.6.1 BugFix (Editor side) Added restrictions if the material is nothing in the result already confirmed
                     {
-                        if (node.m_Renderer.m_MaterialList.GetValue(0) != null)
+                        if (node.m_Renderer.m_MaterialList[0] != null)
                         {
                             numof += node.CalcNumofDrawPolygon(obreniaMeshList);
                         }
@@ -97,11 +97,9 @@ namespace ZalvaTia.OBRENIA
             {
                 index++;
 
-                var MyOBRENIAReflectionProbe = obreniaReflectionProbe;
-
-                if (MyOBRENIAReflectionProbe != null)
+                if (obreniaReflectionProbe != null)
                 {
-                    if (MyOBRENIAReflectionProbe.InternalDataStorage.Get<bool>("UseBoxProjection") == true)
+                    if (obreniaReflectionProbe.InternalDataStorage.Get<bool>("UseBoxProjection") == true)
                     {
                         writer.Write(1);
                     }
@@ -110,13 +108,13 @@ namespace ZalvaTia.OBRENIA
                         writer.Write(0);
                     }
 
-                    var Center = MyOBRENIAReflectionProbe.InternalDataStorage.Get<System.Numerics.Vector3>("Center");
+                    var Center = obreniaReflectionProbe.InternalDataStorage.Get<System.Numerics.Vector3>("Center");
                     writer.Write(Center.X); writer.Write(Center.Y); writer.Write(Center.Z);
 
-                    var Size = MyOBRENIAReflectionProbe.InternalDataStorage.Get<System.Numerics.Vector3>("Size");
+                    var Size = obreniaReflectionProbe.InternalDataStorage.Get<System.Numerics.Vector3>("Size");
                     writer.Write(Size.X); writer.Write(Size.Y); writer.Write(Size.Z);
 
-                    int MipmapCount = MyOBRENIAReflectionProbe.InternalDataStorage.Get<int>("MipmapCount");
+                    int MipmapCount = obreniaReflectionProbe.InternalDataStorage.Get<int>("MipmapCount");
 
                     writer.Write(MipmapCount);
 
@@ -126,14 +124,13 @@ namespace ZalvaTia.OBRENIA
                     writer.Write((byte)0);
 
 
-                    string str = index.ToString();
-                    writer.Write(str.ToCharArray());
+                    writer.Write(index.ToString().ToCharArray());
                     writer.Write('\0');
 
 
                     //Write cubemap to outside binary.
 
-                    List<byte[]> PNGList = MyOBRENIAReflectionProbe.GetPNGBinaryList();
+                    List<byte[]> PNGList = obreniaReflectionProbe.GetPNGBinaryList();
                     System.Diagnostics.Debug.Assert(PNGList != null);
 
                     for(int  i = 0; i < PNGList.Count; ++i)

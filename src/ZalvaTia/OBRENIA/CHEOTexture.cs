@@ -23,7 +23,7 @@ namespace ZalvaTia.OBRENIA
 
         public object Clone()
         {
-            return (CHEOTexture)this.MemberwiseClone();
+            return this.MemberwiseClone();
         }
 
         public void Write(BinaryWriter writer, int Index, string exportFolderName, string textureSampleFolderName, List<string> SampleTextureFileNameList)

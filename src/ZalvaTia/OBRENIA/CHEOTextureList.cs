@@ -67,7 +67,7 @@ namespace ZalvaTia.OBRENIA
 
         public void Write(BinaryWriter writer, string exportFolderName, string textureSampleFolderName, List<string> SampleTextureFileNameList)
         {
-            writer.Write((int)m_List.Count);
+            writer.Write(m_List.Count);
 
             for(int i=0; i < m_List.Count; i++)
             {

@@ -7,7 +7,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Numerics;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 
 namespace ZalvaTia.OBRENIA
@@ -38,7 +37,7 @@ namespace ZalvaTia.OBRENIA
         }
         public object Clone()
         {
-            return (CHEOMesh)this.MemberwiseClone();
+            return this.MemberwiseClone();
         }
 
         internal async Task Write(System.IO.BinaryWriter writer, CHEONodeList obreniaNodeList, CHEOMaterialList obreniaMaterialList, CHEOLightmapList obreniaLightmapList, IHEOInfoComponent obreniaInfo, IHEOAnimatorComponent animator)
@@ -107,7 +106,7 @@ namespace ZalvaTia.OBRENIA
                     writer.Write(materialIndex);
 
                     var submesh_indices = m_VertexBuffer.indices[no];
-                    writer.Write((int)submesh_indices.Length);
+                    writer.Write(submesh_indices.Length);
 
                     if (UseShortIndices)
                     {
@@ -191,7 +190,7 @@ namespace ZalvaTia.OBRENIA
             }
 
 
-            writer.Write((Int32)(vertices.Count));
+            writer.Write(vertices.Count);
 
             // UseNormals から順に、0/1で書き込む。
             writer.Write((byte)(UseNormals ? 1 : 0));
@@ -250,10 +249,10 @@ namespace ZalvaTia.OBRENIA
                             writer.Write((Int16)(m_NodeIndex));
                             writer.Write((Int16)(m_NodeIndex));
                             writer.Write((Int16)(m_NodeIndex));
-                            writer.Write((float)(1.0f));
-                            writer.Write((float)(1.0f));
-                            writer.Write((float)(1.0f));
-                            writer.Write((float)(1.0f));
+                            writer.Write(1.0f);
+                            writer.Write(1.0f);
+                            writer.Write(1.0f);
+                            writer.Write(1.0f);
                             continue;
                         }
                     }
@@ -284,14 +283,12 @@ namespace ZalvaTia.OBRENIA
                 writer.Write(dracoPrim.vertexCount);
 
                 // dracoで圧縮された生データ
-                Int32 DataSouceLen = dracoPrim.data.Length;
-                writer.Write((Int32)(DataSouceLen));
+                writer.Write(dracoPrim.data.Length);
                 foreach (var data in dracoPrim.data)
                     writer.Write(data);
 
                 // Default Value
-                Int32 attributeCount = (Int32)(dracoPrim.vertexAttributes.Count);
-                writer.Write(attributeCount);
+                writer.Write(dracoPrim.vertexAttributes.Count);
                 foreach (var vertexAttribute in dracoPrim.vertexAttributes)
                 {
                     writer.Write((int)(vertexAttribute.Key));
@@ -361,7 +358,7 @@ namespace ZalvaTia.OBRENIA
                 for (int no = 0; no < numofSubmesh; ++no)
                 {
                     var submesh_indices = m_VertexBuffer.indices[no];
-                    writer.Write((int)submesh_indices.Length);
+                    writer.Write(submesh_indices.Length);
 
                     if (UseShortIndices)
                     {
@@ -567,7 +564,7 @@ namespace ZalvaTia.OBRENIA
         // 初期化したのち、ファイルに書き込み
         public async Task Write(System.IO.BinaryWriter writer, CHEONodeList obreniaNodeList, CHEOMaterialList obreniaMaterialList, CHEOLightmapList obreniaLightmapList, IHEOInfoComponent obreniaInfo, IHEOAnimatorComponent animator)
         {
-            writer.Write((int)(m_List.Count));
+            writer.Write(m_List.Count);
 
             foreach (var mesh in m_List)
             {

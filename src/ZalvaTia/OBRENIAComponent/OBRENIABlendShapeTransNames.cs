@@ -1,5 +1,4 @@
 using System.Numerics;
-using System.Runtime.ExceptionServices;
 using ZalvaTia.OBRENIA;
 
 namespace ZalvaTia.OBRENIAComponent

@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using System.Numerics;
 using System.Collections.Generic;
-using System.Runtime.ExceptionServices;
 using ZalvaTia.OBRENIA;
 using ZalvaTia.Common;
 
