@@ -197,7 +197,7 @@ namespace ZalvaTia.OBRENIA
             {
                 //BoxCollider
 
-                writer.Write(0);    //Type (Box)
+                writer.Write((int)EHEOColliderShape.Box);
 
                 if (m_OBRENIACollider != null)
                 {
@@ -216,7 +216,7 @@ namespace ZalvaTia.OBRENIA
                 else
                 {
                     writer.Write(0);    //Box
-                    writer.Write(1u);   //To All
+                    writer.Write((uint)EHEOColliderTargetFlagBits.All);
                     writer.Write(0);    //UsePhysics - disabled
                     writer.Write(0);    //Fixed - disabled
                     writer.Write(0);    //EnableBody - disabled
@@ -251,9 +251,9 @@ namespace ZalvaTia.OBRENIA
 
                 if (targetIndex != -1)
                 {
-                    writer.Write(0);        //Type : Box  (Same as Collider to enhance compression efficiency)
+                    writer.Write((int)EHEOColliderShape.Box);        //Same as Collider to enhance compression efficiency
                     writer.Write((int)EHEOColliderType.Portal);  //Collider Type : Portal
-                    writer.Write(1U);
+                    writer.Write((uint)EHEOColliderTargetFlagBits.All);
 
                     writer.Write(0);    //UsePhysics - disabled
                     writer.Write(0);    //Fixed - disabled 
@@ -274,14 +274,14 @@ namespace ZalvaTia.OBRENIA
                 }
                 else
                 {
-                    writer.Write(-1);
+                    writer.Write((int)EHEOColliderShape.None);
                 }
             }
             else if (m_OBRENIASphereCollider != null && m_OBRENIASphereCollider.m_Enabled)
             {
                 //SphereCollider
 
-                writer.Write(1);    //Type (Sphere)
+                writer.Write((int)EHEOColliderShape.Sphere);
 
                 if (m_OBRENIACollider != null)
                 {
@@ -300,7 +300,7 @@ namespace ZalvaTia.OBRENIA
                 else
                 {
                     writer.Write(1);    //Sphere
-                    writer.Write(1u);   //To All
+                    writer.Write((uint)EHEOColliderTargetFlagBits.All);
                     writer.Write(0);    //UsePhysics - disabled
                     writer.Write(0);    //Fixed - disabled
                     writer.Write(0);    //EnableBody - disabled
@@ -325,7 +325,7 @@ namespace ZalvaTia.OBRENIA
 
                 if (obreniaVertexBuffer != null)
                 {
-                    writer.Write(2);    //Type (Mesh)
+                    writer.Write((int)EHEOColliderShape.Mesh);
 
                     if (m_OBRENIACollider != null)
                     {
@@ -339,7 +339,7 @@ namespace ZalvaTia.OBRENIA
                     else
                     {
                         writer.Write(0);    //Box
-                        writer.Write(1u);   //To All
+                        writer.Write((uint)EHEOColliderTargetFlagBits.All);
                         writer.Write(0);    //AllowCrossOver - disable
                         writer.Write(1.0f);    //CrossOverRate
                         writer.Write(1.0f);    //ExtrudeSpeed
@@ -356,13 +356,13 @@ namespace ZalvaTia.OBRENIA
                 }
                 else
                 {
-                    writer.Write(-1); //Invalid collider
+                    writer.Write((int)EHEOColliderShape.None); //Invalid collider
                 }
             }
             else if (m_OBRENIACapsuleCollider != null && m_OBRENIACapsuleCollider.m_Enabled && m_UseCylinderCollider == false)  //Own specifications
             {
                 //CapsuleCollider
-                writer.Write(3);    //Type (Capsule)
+                writer.Write((int)EHEOColliderShape.Capsule);
 
                 if (m_OBRENIACollider != null)
                 {
@@ -381,7 +381,7 @@ namespace ZalvaTia.OBRENIA
                 else
                 {
                     writer.Write(0);    //Box
-                    writer.Write(1u);   //To All
+                    writer.Write((uint)EHEOColliderTargetFlagBits.All);
                     writer.Write(0);    //UsePhysics - disabled
                     writer.Write(0);    //Fixed - disabled
                     writer.Write(0);    //EnableBody - disabled
@@ -402,7 +402,7 @@ namespace ZalvaTia.OBRENIA
             else if (m_OBRENIACapsuleCollider != null && m_OBRENIACapsuleCollider.m_Enabled && m_UseCylinderCollider == true)  //Own specifications
             {
                 //CylinderCollider
-                writer.Write(4);    //Type (Cylinder)
+                writer.Write((int)EHEOColliderShape.Cylinder);
 
                 if (m_OBRENIACollider != null)
                 {
@@ -421,7 +421,7 @@ namespace ZalvaTia.OBRENIA
                 else
                 {
                     writer.Write(0);    //Box
-                    writer.Write(1u);   //To All
+                    writer.Write((uint)EHEOColliderTargetFlagBits.All);
                     writer.Write(0);    //UsePhysics - disabled
                     writer.Write(0);    //Fixed - disabled
                     writer.Write(0);    //EnableBody - disabled
@@ -441,7 +441,7 @@ namespace ZalvaTia.OBRENIA
             }
             else
             {
-                writer.Write(-1);   //No collider assigned
+                writer.Write((int)EHEOColliderShape.None);   //No collider assigned
             }
 
 
