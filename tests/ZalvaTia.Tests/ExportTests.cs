@@ -80,6 +80,10 @@ namespace ZalvaTia.Tests
             Assert.False(jpg.Success);
             Assert.Contains(jpg.ErrorList, s => s.result == HELResult.HEL_ERROR_TEXTURE_INVALID_TYPE);
 
+            var upperRoot = Node("Root", null);
+            AddMesh(upperRoot, Quad(), new[] { Material("Upper", "Standard", Png(dir, "UPPER.PNG", 2)) });
+            Assert.True((await Export(upperRoot, dir)).Success);
+
             var normalRoot = Node("Root", null);
             AddMesh(normalRoot, Quad(normalCount: 3), new[] { Material("Plain") });
             var normal = await Export(normalRoot, dir);

@@ -51,7 +51,7 @@ namespace ZalvaTia.OBRENIA
                 string textureSamplePath = System.IO.Path.GetFullPath(m_TexPath);
                 string textureSampleDestPath = System.IO.Path.Combine(textureSampleFolderName, textureSampleName);
 
-                if (Path.GetExtension(m_TexPath) != ".png")
+                if (!string.Equals(Path.GetExtension(m_TexPath), ".png", StringComparison.OrdinalIgnoreCase))
                 {
                     Debug.Log.OutPutError(Common.HELResult.HEL_ERROR_TEXTURE_INVALID_TYPE, textureSamplePath, "", "[Invalid Texture Type Error]: " + textureSamplePath + ", Only png textures are available.");
                     throw new Exception("[Invalid Texture Type Error]: " + textureSamplePath + ", Only png textures are available.");
